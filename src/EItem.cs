@@ -1,0 +1,5 @@
+public enum EItem
+{
+    NONE,
+    RESET,
+}

@@ -1,0 +1,5 @@
+public enum EventID
+{
+    RESET_SUGGEST,
+    ON_REWARD,
+}
