@@ -17,8 +17,8 @@ public static class Scenes
             Add<ChangeScene>("ChangeScene");
             Add<AdsManager>("AdsManager");
         });
-        Host.Register("Main", () => Main(false));
-        Host.Register("Shapes", () => Main(true));
+        Host.Register("Main", () => MainScene(false));
+        Host.Register("Shapes", () => MainScene(true));
         Host.Register("Basics", () =>
         {
             var basics = Add<Basics>("Basics");
@@ -49,7 +49,7 @@ public static class Scenes
     }
 
     /// <summary>Main, or Shapes: Main without the tutorial, where the pointer clicks board cells into BoardManager.data.</summary>
-    static void Main(bool shapes)
+    static void MainScene(bool shapes)
     {
         var preload = Add<PreloadScript>("PreloadScript");
         preload.allBlockSp = Enumerable.Range(0, 7).Select(i => Art("block" + i)).ToArray();
