@@ -10,7 +10,7 @@ public class InappPurchaseManager : MonoBehaviour, IStoreListener
     public static InappPurchaseManager instance;
     public const string refreshProduct = "refresh";
     public const string removeAdsProduct = "remove_ads";
-    public int refreshCount = 5;
+    private const int refreshCount = 5;
     private IStoreController controller;
 
     private void Awake()

@@ -57,9 +57,11 @@ public class JobTests : IDisposable
     public void SplashLoadsMainKeepingOneAdsManager()
     {
         var log = Start("Splash", wait: "wait 0.9");
+        var ads = AdsManager.instance;
         Assert.True(Board == null);
         log += Run("wait 0.2");
         Assert.NotNull(Board);
+        Assert.True(ads == AdsManager.instance);
         Assert.Single(Host.Objects, g => g.GetComponent<AdsManager>() != null);
         Assert.Contains("ads: banner shown at the Bottom", log);
         Assert.True(AdsManager.instance.interstitial.IsLoaded() && AdsManager.instance.IsRewardVideoLoaded());
