@@ -51,6 +51,14 @@ public class JobTests : IDisposable
                 }
     }
 
+    /// <summary>Puts the shape in slot 0, fills the board where asked and drops the shape with its cell [0, 0] on (0, 0).</summary>
+    static string Place(int shape, Func<int, int, bool> where)
+    {
+        Board.Replace(0, 0, shape, 0);
+        Fill(where);
+        return Drag(Board.listDemoBlock[0], 0, 0) + Run("wait 1.5");
+    }
+
     static int Filled => Board.listAllBlock.Count(b => b.entity.isBlock);
 
     [Fact]
@@ -114,10 +122,7 @@ public class JobTests : IDisposable
     public void FullLinesClearAndScoreByCombo(int rows, int columns, int score)
     {
         Start();
-        Board.Replace(0, 0, 10, 0);
-        Fill((c, r) => (r < rows && c >= 3) || (c < columns && r >= 3) || (c == 7 && r == 7));
-        Drag(Board.listDemoBlock[0], 0, 0);
-        Run("wait 1.5");
+        Place(10, (c, r) => (r < rows && c >= 3) || (c < columns && r >= 3) || (c == 7 && r == 7));
         Assert.Equal(score, ScoreManager.instance.currScore);
         Assert.Equal((3 - rows) * (3 - columns) + 1, Filled);
         Assert.Equal(rows + columns == 6 ? 1 : 0, ItemManager.GetItem(EItem.RESET));
@@ -128,10 +133,7 @@ public class JobTests : IDisposable
     public void EmptiedBoardGivesBonusAndScoreIsKept()
     {
         Start();
-        Board.Replace(0, 0, 1, 0);
-        Fill((c, r) => r == 0 && c > 0);
-        Drag(Board.listDemoBlock[0], 0, 0);
-        var view = Run("wait 1.5");
+        var view = Place(1, (c, r) => r == 0 && c > 0);
         Assert.Contains("Score: 310", view);
         Assert.Contains("Best: 310", view);
         Assert.Equal(310, PlayerPrefs.GetInt(Constant.bestScoreKey));
@@ -195,10 +197,7 @@ public class JobTests : IDisposable
     public void MoveIsSavedAndNewStartContinues()
     {
         Start();
-        Board.Replace(0, 0, 10, 0);
-        Fill((c, r) => r == 0 && c > 2);
-        Drag(Board.listDemoBlock[0], 0, 0);
-        Run("wait 1.5");
+        Place(10, (c, r) => r == 0 && c > 2);
         var cells = Board.listAllBlock.Select(b => b.entity.isBlock).ToList();
         var pieces = Board.listBlockDemoData.Select(d => (d.index1, d.index2, d.indexInBoard)).ToList();
         Start(seed: 7);
