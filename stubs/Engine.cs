@@ -344,6 +344,7 @@ namespace UnityEngine
             {
                 g.destroyed = true;
                 g.components.ForEach(c => c.destroyed = true);
+                g.transform.parent?.children.Remove(g.transform);
                 objects.Remove(g);
             }
             if (sceneToLoad == null) return;
