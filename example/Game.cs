@@ -37,7 +37,7 @@ public static class Game
                 break;
             case "menu":
                 var label = string.Join(" ", words.Skip(2));
-                var component = Host.Objects.SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>()).FirstOrDefault(c => c.GetType().Name == words[1]);
+                var component = Host.Objects.Where(g => g.transform.parent == null).SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>()).FirstOrDefault(c => c.GetType().Name == words[1]);
                 var method = component?.GetType().GetMethods().FirstOrDefault(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == label);
                 if (method == null) Debug.Log($"no menu {words[1]} {label}");
                 else Host.Frame(() => method.Invoke(component, null));

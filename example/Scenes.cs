@@ -166,8 +166,10 @@ public static class Scenes
         piece.layer = 1 << cellLayer;
         piece.content = Go("Content", piece.transform);
         for (int i = 0; i < 16; i++)
-            Add<BlockAutoRaycast>("Cell" + i, piece.content.transform, new Vector3(i / 4, i % 4)).ren =
-                piece.content.transform.GetChild(i).gameObject.AddComponent<SpriteRenderer>();
+        {
+            var cell = Add<BlockAutoRaycast>("Cell" + i, piece.content.transform, new Vector3(i / 4, i % 4));
+            cell.ren = cell.gameObject.AddComponent<SpriteRenderer>();
+        }
         piece.raycastPoint = Go("RaycastPoint", piece.content.transform).transform;
         return Host.Prefab(piece.gameObject);
     }

@@ -26,8 +26,7 @@ public class ResetButton : MonoBehaviour
             return;
         }
 
-        ItemManager.AddItem(EItem.RESET, -1);
-        ShowCount();
+        AddResetItem(-1);
         BoardManager.instance.ResetBtnClick();
     }
 

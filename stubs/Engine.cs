@@ -205,7 +205,6 @@ namespace UnityEngine
         }
 
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
     }
 
     public class Behaviour : Component
