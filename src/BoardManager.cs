@@ -734,10 +734,10 @@ public class BoardManager : MonoBehaviour
         GameObject demoBlockGo = Instantiate(blockDemoPrefab, allSpawnPos[indexInBoard].position, Quaternion.identity);
         var b = allShape[indexBlock].listData[indexBlock2];
         BlockDemo demoBlock = demoBlockGo.GetComponent<BlockDemo>();
-        demoBlock.myIndexInBoard = indexCol;
+        demoBlock.myIndexInBoard = indexInBoard;
 
         listDemoBlock[indexCol] = demoBlock;
-        var dt = new BlockDemoData(indexBlock, indexBlock2, indexCol);
+        var dt = new BlockDemoData(indexBlock, indexBlock2, indexInBoard);
         demoBlock.demoData = dt;
         demoBlock.SetData(b, 1);
         listBlockDemoData[indexCol] = dt;

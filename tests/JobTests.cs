@@ -197,13 +197,15 @@ public class JobTests : IDisposable
     public void MoveIsSavedAndNewStartContinues()
     {
         Start();
+        Board.Replace(1, 2, 1, 0);
+        Board.Replace(2, 1, 2, 0);
         Place(10, (c, r) => r == 0 && c > 2);
         var cells = Board.listAllBlock.Select(b => b.entity.isBlock).ToList();
-        var pieces = Board.listBlockDemoData.Select(d => (d.index1, d.index2, d.indexInBoard)).ToList();
+        var pieces = Board.listDemoBlock.Select(p => (p.demoData.index1, p.demoData.index2, p.transform.position)).ToList();
         Start(seed: 7);
         Assert.Equal(10, ScoreManager.instance.currScore);
         Assert.Equal(cells, Board.listAllBlock.Select(b => b.entity.isBlock));
-        Assert.Equal(pieces, Board.listBlockDemoData.Select(d => (d.index1, d.index2, d.indexInBoard)));
+        Assert.Equal(pieces, Board.listDemoBlock.Select(p => (p.demoData.index1, p.demoData.index2, p.transform.position)));
     }
 
     [Fact]
