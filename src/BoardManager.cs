@@ -74,7 +74,7 @@ public class BoardManager : MonoBehaviour
     private void Awake()
     {
         instance = this;
-        countOfRefresh = PlayerPrefs.GetInt("countResetKey", 0);
+        countOfRefresh = PlayerPrefs.GetInt(Constant.countResetKey, 0);
     }
 
     private void Start()
@@ -90,7 +90,7 @@ public class BoardManager : MonoBehaviour
     private void StartBoard()
     {
         SetUpBoard();
-        if (PlayerPrefs.HasKey("mapKey"))
+        if (PlayerPrefs.HasKey(Constant.mapKey))
         {
             LoadData();
         }
@@ -120,10 +120,10 @@ public class BoardManager : MonoBehaviour
         }
 
         string str = JSonManager.ToJson(listEntity);
-        PlayerPrefs.SetString("mapKey", str);
+        PlayerPrefs.SetString(Constant.mapKey, str);
 
         string demoDataStr = JSonManager.ToJson(listBlockDemoData);
-        PlayerPrefs.SetString("blockDemoKey", demoDataStr);
+        PlayerPrefs.SetString(Constant.blockDemoKey, demoDataStr);
 
         PlayerPrefs.Save();
     }
@@ -131,9 +131,9 @@ public class BoardManager : MonoBehaviour
     [ContextMenu("load data")]
     public void LoadData()
     {
-        if (PlayerPrefs.HasKey("mapKey"))
+        if (PlayerPrefs.HasKey(Constant.mapKey))
         {
-            string str = PlayerPrefs.GetString("mapKey");
+            string str = PlayerPrefs.GetString(Constant.mapKey);
             List<BlockEntity> dt = JSonManager.FromJson<BlockEntity>(str);
 
             for (int i = 0; i < listAllBlock.Count; i++)
@@ -144,9 +144,9 @@ public class BoardManager : MonoBehaviour
             }
         }
 
-        if (PlayerPrefs.HasKey("blockDemoKey"))
+        if (PlayerPrefs.HasKey(Constant.blockDemoKey))
         {
-            string demoDataStr = PlayerPrefs.GetString("blockDemoKey");
+            string demoDataStr = PlayerPrefs.GetString(Constant.blockDemoKey);
             List<BlockDemoData> demoData = JSonManager.FromJson<BlockDemoData>(demoDataStr);
 
             ResetSpawn(demoData);
@@ -748,7 +748,7 @@ public class BoardManager : MonoBehaviour
     {
         // Every spawn, including resets, advances and persists the counter.
         countOfRefresh++;
-        PlayerPrefs.SetInt("countResetKey", countOfRefresh);
+        PlayerPrefs.SetInt(Constant.countResetKey, countOfRefresh);
         PlayerPrefs.Save();
 
         listRd.Clear();
