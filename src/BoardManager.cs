@@ -277,7 +277,7 @@ public class BoardManager : MonoBehaviour
 
             if (countCol >= rowCount)
             {
-                listEatRow.Add(i);
+                listEatCol.Add(i);
                 combo++;
             }
         }
@@ -295,13 +295,13 @@ public class BoardManager : MonoBehaviour
 
             if (countRow >= rowCount)
             {
-                listEatCol.Add(i);
+                listEatRow.Add(i);
                 combo++;
             }
         }
 
         // Full columns go as the second argument, which EatIE clears along matrixMap[i, row].
-        StartCoroutine(EatIE(listEatCol, listEatRow, dm));
+        StartCoroutine(EatIE(listEatRow, listEatCol, dm));
     }
 
     public void MoreChanceCall()
@@ -509,7 +509,7 @@ public class BoardManager : MonoBehaviour
         List<BlockIndex> dt = data.listIndex;
 
         int countSuggest = 0;
-        var test = false;
+        var hasFit = false;
         List<BlockBehaviour> listCheck = new List<BlockBehaviour>();
         for (int i = 0; i < rowCount; i++)
         {
@@ -520,7 +520,7 @@ public class BoardManager : MonoBehaviour
                 // means a cell was off-board or filled.
                 if (listCheck.Count == data.listIndex.Count)
                 {
-                    test = true;
+                    hasFit = true;
                     if (!isOnlyOne)
                     {
                         return true;
@@ -543,7 +543,7 @@ public class BoardManager : MonoBehaviour
             }
         }
 
-        return test;
+        return hasFit;
     }
 
     private List<BlockBehaviour> listBlock = new List<BlockBehaviour>();
@@ -598,11 +598,11 @@ public class BoardManager : MonoBehaviour
     public void CheckCanDropAble()
     {
         bool gameOver = true;
-        var noShape = listDemoBlock.Count == 1;
+        var isOnlyOne = listDemoBlock.Count == 1;
    
         foreach (var dm in listDemoBlock)
         {
-            var canDrop = CheckShape(dm.data, noShape);
+            var canDrop = CheckShape(dm.data, isOnlyOne);
             dm.SetCanDrag(canDrop);
             if (canDrop)
             {
@@ -732,14 +732,14 @@ public class BoardManager : MonoBehaviour
     {
         Destroy(listDemoBlock[indexCol].gameObject);
         GameObject demoBlockGo = Instantiate(blockDemoPrefab, allSpawnPos[indexInBoard].position, Quaternion.identity);
-        var b = allShape[indexBlock].listData[indexBlock2];
+        var shapeData = allShape[indexBlock].listData[indexBlock2];
         BlockDemo demoBlock = demoBlockGo.GetComponent<BlockDemo>();
         demoBlock.myIndexInBoard = indexInBoard;
 
         listDemoBlock[indexCol] = demoBlock;
         var dt = new BlockDemoData(indexBlock, indexBlock2, indexInBoard);
         demoBlock.demoData = dt;
-        demoBlock.SetData(b, 1);
+        demoBlock.SetData(shapeData, 1);
         listBlockDemoData[indexCol] = dt;
         demoBlockGo.transform.localScale = Vector3.one * 0.4f;
         demoBlock.canClick = true;
@@ -761,11 +761,11 @@ public class BoardManager : MonoBehaviour
             }
         }
 
-        int addContainer = -1;
+        int wideRangeSlot = -1;
         // From 2000 points on, one random slot may draw from shapes 0 to 12.
         if (ScoreManager.instance.currScore >= 2000)
         {
-            addContainer = Random.Range(0, listPos.Count);
+            wideRangeSlot = Random.Range(0, listPos.Count);
         }
         var type = Random.Range(0, 100) <= 50 ? 0 : 1;
 
@@ -784,7 +784,7 @@ public class BoardManager : MonoBehaviour
             {
                 // The upper bound is exclusive, so the defaults give shapes 0 to 4.
                 rd = Random.Range(minRandom, maxRandom);
-                if (addContainer == i)
+                if (wideRangeSlot == i)
                 {
                     rd = Random.Range(0, 13);
                 }
@@ -812,22 +812,22 @@ public class BoardManager : MonoBehaviour
         {
 
             bool oldVal = false;
-            int ram;
+            int variant;
             do
             {
                 // Rerolls until the variant differs from last batch's variant of the same shape.
                 // The one-variant exclusion above keeps this finite.
-                ram = Random.Range(0, allShape[listRd[i]].listData.Count);
+                variant = Random.Range(0, allShape[listRd[i]].listData.Count);
                 if (dic.ContainsKey(listRd[i]))
                 {
-                    oldVal = dic[listRd[i]] == ram;
+                    oldVal = dic[listRd[i]] == variant;
                 }
             } while (oldVal);
 
             // listRd holds distinct shapes, so this Add never meets a duplicate key.
-            listOld.Add(listRd[i], ram);
+            listOld.Add(listRd[i], variant);
 
-            var dm = new BlockDemoData(listRd[i], ram, listPos[i]);
+            var dm = new BlockDemoData(listRd[i], variant, listPos[i]);
             SpawnOnPos(dm);
         }
 
@@ -842,12 +842,12 @@ public class BoardManager : MonoBehaviour
     public void SpawnOnPos(BlockDemoData dt)
     {
         GameObject demoBlockGo = Instantiate(blockDemoPrefab, allSpawnPos[dt.indexInBoard].position, Quaternion.identity);
-        var k = Random.Range(0, PreloadScript.instance.allBlockSp.Length);
+        var colorId = Random.Range(0, PreloadScript.instance.allBlockSp.Length);
         BlockDemo demoBlock = demoBlockGo.GetComponent<BlockDemo>();
         demoBlock.myIndexInBoard = dt.indexInBoard;
         listDemoBlock.Add(demoBlock);
         demoBlock.demoData = dt;
-        demoBlock.SetData(allShape[dt.index1].listData[dt.index2], k);
+        demoBlock.SetData(allShape[dt.index1].listData[dt.index2], colorId);
         listBlockDemoData.Add(dt);
         demoBlockGo.transform.localScale = Vector3.one * 0.01f;
     }
