@@ -47,7 +47,7 @@ public class BlockDemo : MonoBehaviour, IClickAble
     private bool needChange = true;
 
     public BlockBehaviour old;
-    public BlockBehaviour blockDemo;
+    public BlockBehaviour targetBlock;
     private List<BlockBehaviour> oldList = new List<BlockBehaviour>();
 
     public List<BlockAutoRaycast> listRealBlock = new List<BlockAutoRaycast>();
@@ -124,13 +124,13 @@ public class BlockDemo : MonoBehaviour, IClickAble
         for (int i = 0; i < data.listIndex.Count; i++)
         {
             BlockIndex a = data.listIndex[i];
-            if ((a.x + 1) > maxRow)
+            if ((a.x + 1) > maxColumn)
             {
-                maxRow = a.x + 1;
+                maxColumn = a.x + 1;
             }
-            if ((a.y + 1) > maxColumn)
+            if ((a.y + 1) > maxRow)
             {
-                maxColumn = a.y + 1;
+                maxRow = a.y + 1;
             }
             allBlockRaycast[a.x, a.y].SetBlockOn(myColor);
             listRealBlock.Add(allBlockRaycast[a.x, a.y]);
@@ -138,7 +138,7 @@ public class BlockDemo : MonoBehaviour, IClickAble
 
         // Centres the shape on the piece. Example: 3 columns of x and 2 of y give an offset of
         // (-1, -0.5).
-        content.transform.localPosition = new Vector2(-(maxRow - 1) * .5f, -(float)(maxColumn - 1) * .5f);
+        content.transform.localPosition = new Vector2(-(maxColumn - 1) * .5f, -(maxRow - 1) * .5f);
 
         // Saved so a failed drop can return the piece here.
         originalPos = new Vector2(this.transform.position.x, this.transform.position.y);
@@ -169,7 +169,7 @@ public class BlockDemo : MonoBehaviour, IClickAble
         col = null;
         // Fill only if every shape cell was on a free board cell at the last cast. Otherwise the
         // piece snaps back.
-        if (canDrop && blockDemo != null)
+        if (canDrop && targetBlock != null)
         {
             EventDispatcherExtendsion.postEvent(this, EventID.RESET_SUGGEST);
             for (int i = 0; i < list.Count; i++)
@@ -202,8 +202,8 @@ public class BlockDemo : MonoBehaviour, IClickAble
             }
 
             col = hit.collider;
-            blockDemo = col.GetComponent<BlockBehaviour>();
-            if (old == blockDemo)
+            targetBlock = col.GetComponent<BlockBehaviour>();
+            if (old == targetBlock)
             {
                 return;
             }
@@ -218,10 +218,10 @@ public class BlockDemo : MonoBehaviour, IClickAble
                 }
             }
 
-            old = blockDemo;
-            if (blockDemo != null && needChange)
+            old = targetBlock;
+            if (targetBlock != null && needChange)
             {
-                list = BoardManager.instance.CheckBlockByMapping(data.listIndex, new BlockIndex(blockDemo.entity.columnIndex, blockDemo.entity.rowIndex));
+                list = BoardManager.instance.CheckBlockByMapping(data.listIndex, new BlockIndex(targetBlock.entity.columnIndex, targetBlock.entity.rowIndex));
 
                 // Fewer matches than shape cells means part of the shape is off the board or on
                 // filled cells, so the drop is refused.
@@ -246,7 +246,7 @@ public class BlockDemo : MonoBehaviour, IClickAble
 
         // Nothing is under the point, so the drop target is cleared and any preview is removed.
         col = null;
-        blockDemo = null;
+        targetBlock = null;
         if (old != null)
         {
             oldList = BoardManager.instance.CheckBlockByMapping(data.listIndex, new BlockIndex(old.entity.columnIndex, old.entity.rowIndex));
