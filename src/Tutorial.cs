@@ -32,10 +32,10 @@ public class Tutorial : MonoBehaviour
 
     void Start()
     {
-        StartCoroutine(StartTutorial1());
+        StartCoroutine(StartTutorial());
     }
 
-    IEnumerator StartTutorial1()
+    IEnumerator StartTutorial()
     {
         hand.SetActive(true);
 
@@ -43,7 +43,7 @@ public class Tutorial : MonoBehaviour
         btnPause.enabled = false;
         videoBtn.enabled = false;
 
-        List<BlockBehaviour> cs = new List<BlockBehaviour>();
+        List<BlockBehaviour> lockedCells = new List<BlockBehaviour>();
 
         yield return new WaitForSeconds(0.5f);
 
@@ -56,13 +56,13 @@ public class Tutorial : MonoBehaviour
                 // re-enabling them twice is harmless.
                 if (i < 3 || i >= 5)
                 {
-                    cs.Add(BoardManager.instance.matrixMap[i, j]);
+                    lockedCells.Add(BoardManager.instance.matrixMap[i, j]);
                     BoardManager.instance.matrixMap[i, j].GetComponent<Collider2D>().enabled = false;
                 }
 
                 if (j < 3 || j >= 5)
                 {
-                    cs.Add(BoardManager.instance.matrixMap[i, j]);
+                    lockedCells.Add(BoardManager.instance.matrixMap[i, j]);
                     BoardManager.instance.matrixMap[i, j].GetComponent<Collider2D>().enabled = false;
                 }
 
@@ -95,9 +95,9 @@ public class Tutorial : MonoBehaviour
         // Checked once per frame until the score reaches 10.
         yield return new WaitUntil(() => ScoreManager.instance.currScore >= 10);
 
-        for (int i = 0; i < cs.Count; i++)
+        for (int i = 0; i < lockedCells.Count; i++)
         {
-            cs[i].GetComponent<Collider2D>().enabled = true;
+            lockedCells[i].GetComponent<Collider2D>().enabled = true;
         }
 
         btnReset.enabled = true;
