@@ -122,7 +122,6 @@ public class BlockBehaviour : MonoBehaviour, IClickAble
     {
         // Toggles the cell's occupancy and gives it a random sprite.
         SetFill(!entity.isBlock);
-        int oo = Random.Range(0, PreloadScript.instance.allBlockSp.Length);
-        SetColor(oo);
+        SetColor(Random.Range(0, PreloadScript.instance.allBlockSp.Length));
     }
 }
